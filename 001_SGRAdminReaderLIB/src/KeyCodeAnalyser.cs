@@ -104,7 +104,7 @@ namespace SGRAdminReaderLIB
                 case eReaderTypeID.Wiegand_2601_format:
                     switch (keyFormat.WiegandSubtypeID)
                     {
-                        case eWiegandSubTypeID.StandardWiegand: // HID H10301
+                        case eWiegandSubTypeID.UniversalWiegand: // HID H10301
                         case eWiegandSubTypeID.CorporateHID:    // HID Corporate 1000
                         case eWiegandSubTypeID.CustomWiegand:   // other customer specific
                             // Any other Wiegand subtype or reader type returns an empty result.

@@ -1,7 +1,10 @@
 namespace SGRAdminReaderLIB
 {
     // callbacks to the outside world with the key code
-    public delegate void KeyCodeCallback(string rawCode);
+    /// <summary>
+    /// Called on the thread that received the data, and called again by RedisplayLastKeyCode.
+    /// </summary>
+    public delegate void KeyCodeCallback(string basicTokenCode, eSGRBasicTokenType basicTokenType);
     /// <summary>
     /// A token as received, with its type so the analyser knows which parsing to use.
     /// </summary>

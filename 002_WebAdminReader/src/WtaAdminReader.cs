@@ -50,8 +50,8 @@ namespace WebAdminReader
                 initialiseSuccessful = false;
                 switch (e.ErrorID)
                 {
-                    case eSGRErrorID.sgraeidInvalidFormatsFile: errorMessage = WtaTranslator.GetTranslation("STR_ERROR_BAD_FORMATS_FILE"); break;
-                    case eSGRErrorID.sgraeidInvalidFormatsFileVersion: errorMessage = WtaTranslator.GetTranslation("STR_ERROR_WRONG_VERSION_FORMATS_FILE"); break;
+                    case eSGRErrorID.BadFormatsFile: errorMessage = WtaTranslator.GetTranslation("STR_ERROR_BAD_FORMATS_FILE"); break;
+                    case eSGRErrorID.WrongVersionFormatsFile: errorMessage = WtaTranslator.GetTranslation("STR_ERROR_WRONG_VERSION_FORMATS_FILE"); break;
                 }                    
             }
             catch (Exception)
@@ -117,11 +117,11 @@ namespace WebAdminReader
         }
 
         /// <summary>
-        /// Returns skfidNone when the ID is not found, matching the first format whose ID matches.
+        /// Returns None when the ID is not found, matching the first format whose ID matches.
         /// </summary>
         internal eStaticKeyFormatID GetStaticKeyFormatID(int formatID)
         {
-            eStaticKeyFormatID keyFormatID = eStaticKeyFormatID.skfidNone;
+            eStaticKeyFormatID keyFormatID = eStaticKeyFormatID.None;
             foreach (ISGRKeyFormat format in m_SGRController.GetFormatsList())
             {
                 if (format.FormatID == formatID)

@@ -43,7 +43,7 @@ namespace WebAdminReader
             matchingWindowName = null;
             string[] windowNamePortions = WtaSettings.Settings.GetWindowNamePortions();
             int desktopHwnd = m_System.WtaGetDesktopWindow();
-            int hwnd = m_System.WtaGetWindow(desktopHwnd, (int)Win32.GetWindow_Cmd.GW_CHILD);    // 5 for the first child
+            int hwnd = m_System.WtaGetWindow(desktopHwnd, NativeWin32.GW_CHILD);    // 5 for the first child
             int loopCount = 0;
             while (hwnd != 0)
             {
@@ -64,7 +64,7 @@ namespace WebAdminReader
                     return 0;
                 }
 
-                hwnd = m_System.WtaGetWindow(hwnd, (int)Win32.GetWindow_Cmd.GW_HWNDNEXT);     // 2 for the next window
+                hwnd = m_System.WtaGetWindow(hwnd, NativeWin32.GW_HWNDNEXT);     // 2 for the next window
             }
 
             return hwnd;

@@ -231,10 +231,10 @@ namespace WebAdminReader
         {
             string iceKeyCode = "";
             eStaticKeyFormatID staticKeyFormatID = m_AdminReader.GetStaticKeyFormatID(m_Settings.CardFormatID);
-            if (staticKeyFormatID == eStaticKeyFormatID.long10 || staticKeyFormatID == eStaticKeyFormatID.raw)
+            if (staticKeyFormatID == eStaticKeyFormatID.PACProximity || staticKeyFormatID == eStaticKeyFormatID.OneProxSmart)
             {
                 iceKeyCode = basicTokenCode;
-                if (basicTokenType == eSGRBasicTokenType.mifare && staticKeyFormatID == eStaticKeyFormatID.long10)
+                if (basicTokenType == eSGRBasicTokenType.PAC64 && staticKeyFormatID == eStaticKeyFormatID.PACProximity)
                 {
                     iceKeyCode = basicTokenCode.Substring(8);
                 }

@@ -257,18 +257,18 @@ namespace WebAdminReader.StringResources {
         /// <summary>
         ///   Looks up a localized string similar to 16 hex digit Secure Sector.
         /// </summary>
-        internal static string STR_KEY_FORMAT_WELRENIX_16 {
+        internal static string STR_KEY_FORMAT_PAC_16 {
             get {
-                return ResourceManager.GetString("STR_KEY_FORMAT_WELRENIX_16", resourceCulture);
+                return ResourceManager.GetString("STR_KEY_FORMAT_PAC_16", resourceCulture);
             }
         }
         
         /// <summary>
         ///   Looks up a localized string similar to 8 hex digit Secure Sector (Deprecated format).
         /// </summary>
-        internal static string STR_KEY_FORMAT_WELRENIX_8 {
+        internal static string STR_KEY_FORMAT_PAC_8 {
             get {
-                return ResourceManager.GetString("STR_KEY_FORMAT_WELRENIX_8", resourceCulture);
+                return ResourceManager.GetString("STR_KEY_FORMAT_PAC_8", resourceCulture);
             }
         }
         
