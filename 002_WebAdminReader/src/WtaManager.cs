@@ -119,7 +119,7 @@ namespace WebAdminReader
             }
             else
             {
-                text = WtaTranslator.GetTranslation("STR_STATUS_LASTKEY") + " " + lastKey;
+                text = string.Format(WtaTranslator.GetTranslation("STR_STATUS_LASTKEY"), lastKey);
                 text += "\n" + strPortName + "    " + strCardFormat;
             }
             return text;
