@@ -2,22 +2,27 @@
 // not on Windows: Mono refuses the message mode and the constructor taking PipeSecurity that
 // WtaNamedPipe asks for. Mono's own byte-mode pipe does the work, a Unix socket at
 // /tmp/CoreFxPipe_<pipe name>. As on Windows, a pipe whose client has gone is broken and takes no
-// new connection, so WtaNamedPipe makes a new one.
+// new connection, so WtaNamedPipe makes a new one. The new one goes on with the broken one's
+// socket, so a client that comes meanwhile waits for it, as it waits on Windows for a busy pipe,
+// instead of being cut off.
 using System;
 using System.IO;
 using System.IO.Pipes;
+using System.Threading;
 
 namespace WebAdminReader
 {
     internal class NamedPipeServerStream : IDisposable
     {
+        static System.IO.Pipes.NamedPipeServerStream m_DisconnectedPipe;
         System.IO.Pipes.NamedPipeServerStream m_Pipe;
         bool m_Broken;
 
         public NamedPipeServerStream(string pipeName, PipeDirection direction, int maxNumberOfServerInstances, PipeTransmissionMode transmissionMode,
             PipeOptions options, int inBufferSize, int outBufferSize, PipeSecurity pipeSecurity)
         {
-            m_Pipe = new System.IO.Pipes.NamedPipeServerStream(pipeName, direction, maxNumberOfServerInstances, PipeTransmissionMode.Byte, options);
+            m_Pipe = Interlocked.Exchange(ref m_DisconnectedPipe, null)
+                ?? new System.IO.Pipes.NamedPipeServerStream(pipeName, direction, maxNumberOfServerInstances, PipeTransmissionMode.Byte, options);
         }
 
         public bool IsConnected
@@ -61,7 +66,15 @@ namespace WebAdminReader
 
         public void Dispose()
         {
-            m_Pipe.Dispose();
+            if (m_Broken)
+            {
+                m_Pipe.Disconnect();
+                m_DisconnectedPipe = m_Pipe;
+            }
+            else
+            {
+                m_Pipe.Dispose();
+            }
         }
     }
 }
