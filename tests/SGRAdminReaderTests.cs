@@ -21,16 +21,18 @@ namespace WebAdminReader.Tests
 
         BlockingCollection<string> m_Codes = new BlockingCollection<string>();
         ISGRAdminReader m_Reader;
+        bool m_CreatedPort;
 
         public SGRAdminReaderTests()
         {
-            Create("COM91");
+            m_CreatedPort = Create("COM91");
             m_Reader = SGRController.CreateController().CreateAdminReader("COM91", (code, tokenType) => m_Codes.Add(code + " " + tokenType));
         }
 
         public void Dispose()
         {
             m_Reader.Dispose();
+            Remove("COM91", m_CreatedPort);
         }
 
         string NextCode(int waitMilliseconds = 2000)

@@ -17,13 +17,30 @@ namespace WebAdminReader.Tests
         internal const string STX = "\u0002";
         internal static string StubsFolder = Environment.GetEnvironmentVariable("WTA_STUBS_DIR") ?? "/tmp/wta-stubs";
 
-        internal static void Create(string portName)
+        /// <summary>
+        /// Makes the port unless it is there; true when this call made it.
+        /// </summary>
+        internal static bool Create(string portName)
         {
             string path = Path.Combine(StubsFolder, "ports", portName);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            if (!File.Exists(path))
+            if (File.Exists(path))
             {
-                Process.Start("mkfifo", path).WaitForExit();
+                return false;
+            }
+            Process.Start("mkfifo", path).WaitForExit();
+            return true;
+        }
+
+        /// <summary>
+        /// Takes away a port that Create made, and its lamp file, so the folder holds what it held before.
+        /// </summary>
+        internal static void Remove(string portName, bool created)
+        {
+            if (created)
+            {
+                File.Delete(Path.Combine(StubsFolder, "ports", portName));
+                File.Delete(Path.Combine(StubsFolder, portName + ".lamp"));
             }
         }
 

@@ -22,6 +22,7 @@ namespace WebAdminReader.Tests
         Dictionary<string, object> m_SavedSettings = new Dictionary<string, object>();
         string m_KeycodeFile = Path.GetTempFileName();
         WtaManager m_Manager;
+        bool m_CreatedPort;
 
         public WtaManagerTests()
         {
@@ -33,7 +34,7 @@ namespace WebAdminReader.Tests
                 }
             }
             Registry.CurrentUser.DeleteSubKeyTree(SettingsKey, false);
-            StandInPort.Create("COM91");
+            m_CreatedPort = StandInPort.Create("COM91");
             typeof(WtaManager).GetField("m_LastDisplayedKeyCode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "");
             WtaSettings.Settings = null;
             m_Manager = new WtaManager();
@@ -42,6 +43,7 @@ namespace WebAdminReader.Tests
         public void Dispose()
         {
             m_Manager.Dispose();
+            StandInPort.Remove("COM91", m_CreatedPort);
             File.Delete(m_KeycodeFile);
             Registry.CurrentUser.DeleteSubKeyTree(SettingsKey, false);
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(SettingsKey))
