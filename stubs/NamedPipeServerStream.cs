@@ -50,10 +50,11 @@ namespace WebAdminReader
         }
 
         /// <summary>
-        /// No bytes means the client has closed its end.
+        /// No bytes, or a reset, means the client has closed its end.
         /// </summary>
         public int EndRead(IAsyncResult asyncResult)
         {
+            m_Broken = true;
             int count = m_Pipe.EndRead(asyncResult);
             m_Broken = (count == 0);
             return count;

@@ -110,6 +110,21 @@ namespace WebAdminReader.Tests
             Assert.StartsWith("Last key: ", m_Manager.GetStatusText());
         }
 
+        [Fact]
+        public void APipeClientThatLeavesWithoutReadingTheAckLeavesThePipeAnswering()
+        {
+            WtaSettings.Settings.SerialPortName = "COM91";
+            m_Manager.Startup();
+
+            using (NamedPipeClientStream client = new NamedPipeClientStream(".", "WtaControlPipe", PipeDirection.InOut))
+            {
+                client.Connect(5000);
+                client.Write(Encoding.UTF8.GetBytes("DROP_PORT"), 0, 9);
+                Thread.Sleep(500);
+            }
+            Assert.Equal("ACK", SendThroughPipe("USE_PORT"));
+        }
+
         string SendThroughPipe(string message)
         {
             using (NamedPipeClientStream client = new NamedPipeClientStream(".", "WtaControlPipe", PipeDirection.InOut))

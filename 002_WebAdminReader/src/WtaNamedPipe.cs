@@ -12,6 +12,7 @@ namespace WebAdminReader
         NamedPipeServerStream m_pipeServer;
         WtaManager m_manager;
         byte[] m_pipeBuffer = new byte[200]; 
+        bool m_disposed;
 
         internal WtaNamedPipe(WtaManager manager)
         {
@@ -21,6 +22,8 @@ namespace WebAdminReader
 
         public void Dispose()
         {
+            // A wait or read still pending ends in an error once the pipe is gone; no new pipe then.
+            m_disposed = true;
             if (m_pipeServer != null)
             {
                 m_pipeServer.Dispose();
@@ -29,7 +32,7 @@ namespace WebAdminReader
 
         private void StartPipe(bool isRecursing)
         {
-            if (CreatePipe())
+            if (!m_disposed && CreatePipe())
             {
                 AllowForClientConnections(isRecursing);
             }
@@ -87,6 +90,9 @@ namespace WebAdminReader
             {
                 if (WtaSettings.Settings.InDiagnosticsMode)
                     MessageBox.Show(string.Format("ERROR establishing read on named pipe.  Ex: {0}", exc.Message), "Web Admin Reader");
+
+                m_pipeServer.Dispose();
+                StartPipe(true);
             }
         }
 
@@ -96,15 +102,26 @@ namespace WebAdminReader
         /// <param name="readResult"></param>
         private void ReadComplete(IAsyncResult readResult)
         {
-            Int32 messageLength = m_pipeServer.EndRead(readResult);
-            if (messageLength > 0)
+            try
             {
-                string messageString = System.Text.Encoding.UTF8.GetString(m_pipeBuffer, 0, messageLength);
-                ActOnMessage(messageString);
-                GiveAck();
-            }
+                Int32 messageLength = m_pipeServer.EndRead(readResult);
+                if (messageLength > 0)
+                {
+                    string messageString = System.Text.Encoding.UTF8.GetString(m_pipeBuffer, 0, messageLength);
+                    ActOnMessage(messageString);
+                    GiveAck();
+                }
 
-            SetupForNextRequest();
+                SetupForNextRequest();
+            }
+            catch (Exception exc)
+            {
+                if (WtaSettings.Settings.InDiagnosticsMode)
+                    MessageBox.Show(string.Format("ERROR reading from named pipe.  Ex: {0}", exc.Message), "Web Admin Reader");
+
+                m_pipeServer.Dispose();
+                StartPipe(true);
+            }
         }
 
         private void GiveAck()
