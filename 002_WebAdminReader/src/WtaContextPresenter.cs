@@ -44,6 +44,7 @@ namespace WebAdminReader
                 m_Manager.SetSerialPort(originalPortName);
             }
 
+            frmSer.Dispose();
             m_dialogOnDisplay = null;
         }
 
@@ -61,6 +62,7 @@ namespace WebAdminReader
                 m_Manager.SetCardFormat(frmCard.SelectedCardFormat);
             }
 
+            frmCard.Dispose();
             m_dialogOnDisplay = null;
         }
 
@@ -78,6 +80,7 @@ namespace WebAdminReader
                 m_Manager.SetKeycodeFilePath(frmFile.KeycodeFilePath ?? string.Empty);
             }
 
+            frmFile.Dispose();
             m_dialogOnDisplay = null;
         }
 
@@ -90,6 +93,7 @@ namespace WebAdminReader
             frmAbout.Location = new Point(Cursor.Position.X - frmAbout.Width, Cursor.Position.Y - frmAbout.Height);
             m_dialogOnDisplay = frmAbout;
             frmAbout.ShowDialog();
+            frmAbout.Dispose();
             m_dialogOnDisplay = null;
         }
 

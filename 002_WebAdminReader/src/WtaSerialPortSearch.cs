@@ -12,8 +12,9 @@ namespace WebAdminReader
             bool bestGuessResult = false;
             try
             {
-                ManagementObjectSearcher manageObjSearcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_SerialPort");
-                foreach (ManagementBaseObject managementObject in manageObjSearcher.Get())
+                using (ManagementObjectSearcher manageObjSearcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_SerialPort"))
+                using (ManagementObjectCollection serialPortObjects = manageObjSearcher.Get())
+                foreach (ManagementBaseObject managementObject in serialPortObjects)
                 {
                     if (managementObject["Caption"].ToString().Contains("COM") && managementObject["Description"].ToString().Contains("Office Admin Kit"))
                     {

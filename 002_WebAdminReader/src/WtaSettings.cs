@@ -172,7 +172,7 @@ namespace WebAdminReader
         /// </summary>
         String[] _GetWindowNamePortions()
         {
-            String[] windowPortionNames = DEFAULT_WINDOW_PORTION_NAMES;
+            String[] windowPortionNames = (String[])DEFAULT_WINDOW_PORTION_NAMES.Clone();
             String userDefinedWindowNamePortion = GetStringValue("WindowNamePortion");
             if (!String.IsNullOrEmpty(userDefinedWindowNamePortion))
             {

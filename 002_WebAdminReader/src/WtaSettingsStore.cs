@@ -17,8 +17,8 @@ namespace WebAdminReader
 
         #region ISettingsStore
         /// <summary>
-        /// A null command deletes the autostart value. All errors are swallowed, including deleting
-        /// a value that is not there.
+        /// A null command deletes the autostart value; deleting a value that is not there does
+        /// nothing. All errors are swallowed.
         /// </summary>
         public void SetRunAtBootup(string keyName, string command)
         {
@@ -33,7 +33,7 @@ namespace WebAdminReader
                     }
                     else
                     {
-                        productRegKey.DeleteValue(keyName);
+                        productRegKey.DeleteValue(keyName, false);
                     }
 
                     productRegKey.Close();
@@ -55,7 +55,7 @@ namespace WebAdminReader
                 RegistryKey productRegKey = Registry.CurrentUser.OpenSubKey(m_strBootupKey);
                 if (productRegKey != null)
                 {
-                    command = (String)productRegKey.GetValue(keyName);
+                    command = productRegKey.GetValue(keyName) as String;
                     productRegKey.Close();
                 }
             }
@@ -77,7 +77,7 @@ namespace WebAdminReader
                 RegistryKey productRegKey = Registry.LocalMachine.OpenSubKey(m_strProductLanguageKey);
                 if (productRegKey != null)
                 {
-                    languageID = (Int32)productRegKey.GetValue(m_strProductLanguageIDValueName);
+                    languageID = (productRegKey.GetValue(m_strProductLanguageIDValueName) as Int32?) ?? 0;
                     productRegKey.Close();
                 }
             }
