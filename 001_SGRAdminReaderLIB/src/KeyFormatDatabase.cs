@@ -147,10 +147,11 @@ namespace SGRAdminReaderLIB
             {
                 try
                 {
-                    StreamReader sr = new StreamReader(m_XmlFile_FullPath);
-                    XmlSerializer mySerializer = new XmlSerializer(typeof(KeyFormatDatabase));
-                    keyFormatDB = (KeyFormatDatabase)mySerializer.Deserialize(sr);
-                    sr.Close();
+                    using (StreamReader sr = new StreamReader(m_XmlFile_FullPath))
+                    {
+                        XmlSerializer mySerializer = new XmlSerializer(typeof(KeyFormatDatabase));
+                        keyFormatDB = (KeyFormatDatabase)mySerializer.Deserialize(sr);
+                    }
                 }
                 catch
                 {

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Timers;
 
@@ -67,6 +68,8 @@ namespace SGRAdminReaderLIB
 
 
         // the big workhorse - reassemble frames from the bytes that are output to this routine.
+        // Synchronized with the timeout, which runs on a thread-pool thread.
+        [MethodImpl(MethodImplOptions.Synchronized)]
         internal FullToken ByteReceived(int byteRx)
         {
             FullToken fullToken = null;
@@ -127,6 +130,7 @@ namespace SGRAdminReaderLIB
         /// <summary>timeout - drop any partial frame and forget the last key code</summary>
         /// <param name="sender">timer</param>
         /// <param name="e">elapsed</param>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         void m_Timer_Elapsed(object sender, ElapsedEventArgs e)
         {
             m_Timer.Stop();

@@ -101,7 +101,9 @@ namespace SGRAdminReaderLIB
             m_SgrPort.SetRtsEnable(true);
             if (m_GreenLightTimer != null)
             {
-                m_GreenLightTimer.Enabled = true;
+                // Stopped first: enabling a running timer does not restart its period.
+                m_GreenLightTimer.Stop();
+                m_GreenLightTimer.Start();
             }
         }
 
