@@ -26,14 +26,16 @@ namespace WebAdminReader.Tests
 
         public WtaManagerTests()
         {
-            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(SettingsKey))
+            // The values are cleared, not the key deleted: the pipe's callbacks can still read the
+            // key on a pool thread after Dispose, and Mono's registry fails a key deleted meanwhile.
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(SettingsKey))
             {
-                foreach (string name in key == null ? new string[0] : key.GetValueNames())
+                foreach (string name in key.GetValueNames())
                 {
                     m_SavedSettings[name] = key.GetValue(name);
+                    key.DeleteValue(name);
                 }
             }
-            Registry.CurrentUser.DeleteSubKeyTree(SettingsKey, false);
             m_CreatedPort = StandInPort.Create("COM91");
             typeof(WtaManager).GetField("m_LastDisplayedKeyCode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "");
             WtaSettings.Settings = null;
@@ -45,9 +47,12 @@ namespace WebAdminReader.Tests
             m_Manager.Dispose();
             StandInPort.Remove("COM91", m_CreatedPort);
             File.Delete(m_KeycodeFile);
-            Registry.CurrentUser.DeleteSubKeyTree(SettingsKey, false);
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(SettingsKey))
             {
+                foreach (string name in key.GetValueNames())
+                {
+                    key.DeleteValue(name);
+                }
                 foreach (KeyValuePair<string, object> setting in m_SavedSettings)
                 {
                     key.SetValue(setting.Key, setting.Value);
