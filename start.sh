@@ -8,7 +8,7 @@ export WTA_STUBS_DIR=${WTA_STUBS_DIR:-/tmp/wta-stubs}
 mkdir -p "$WTA_STUBS_DIR/ports"
 [ -p "$WTA_STUBS_DIR/ports/COM3" ] || mkfifo "$WTA_STUBS_DIR/ports/COM3"
 touch "$WTA_STUBS_DIR/windows.txt"
-dotnet build -v q -nologo 002_WebAdminReader/src/WebAdminReader.csproj
+dotnet build -v q -nologo WebAdminReader/WebAdminReader.csproj
 if [ -z "${DISPLAY:-}" ]; then
     export DISPLAY=:99
     Xvfb :99 -screen 0 1024x768x24 >/dev/null 2>&1 &
@@ -16,4 +16,4 @@ if [ -z "${DISPLAY:-}" ]; then
     trayer --edge bottom --align right --widthtype request --height 24 >/dev/null 2>&1 &
     sleep 1
 fi
-exec mono 002_WebAdminReader/src/bin/Debug/net48/WebAdminReader.exe
+exec mono WebAdminReader/bin/Debug/net48/WebAdminReader.exe
