@@ -217,30 +217,30 @@ namespace SGRAdminReaderLIB
         {
             bool isValid = false;
             // add up bytes 3-10
-            int bytesToAdd = 61;
-            int bytesToXor = 104;
+            int sum = 61;
+            int sumOfSums = 104;
             for (int i = 3; i <= 10; i++)
             {
-                bytesToAdd += buffer[i];
-                bytesToXor += bytesToAdd;
+                sum += buffer[i];
+                sumOfSums += sum;
             }
 
             // keep 7 bits only
-            bytesToAdd &= 0x7F;
-            bytesToXor &= 0x7F;
+            sum &= 0x7F;
+            sumOfSums &= 0x7F;
 
             // a checksum may not be STX - replace it with 125
-            if (bytesToAdd == 2)
+            if (sum == STX)
             {
-                bytesToAdd = 125;
+                sum = 125;
             }
-            if (bytesToXor == 2)
+            if (sumOfSums == STX)
             {
-                bytesToXor = 125;
+                sumOfSums = 125;
             }
 
             // The sum is in byte 11 and the sum of sums in byte 1.
-            if (bytesToAdd == buffer[11] && bytesToXor == buffer[1])
+            if (sum == buffer[11] && sumOfSums == buffer[1])
             {
                 isValid = true;
             }

@@ -31,10 +31,10 @@ namespace SGRAdminReaderLIB
             byte[] theBytes = new byte[4];
 
             byte[] theNode = new byte[4];
-            theNode[0] = System.Convert.ToByte(System.Convert.ToChar('P'));
-            theNode[1] = System.Convert.ToByte(System.Convert.ToChar('A'));
-            theNode[2] = System.Convert.ToByte(System.Convert.ToChar('C'));
-            theNode[3] = System.Convert.ToByte(System.Convert.ToChar(' '));
+            theNode[0] = System.Convert.ToByte('P');
+            theNode[1] = System.Convert.ToByte('A');
+            theNode[2] = System.Convert.ToByte('C');
+            theNode[3] = System.Convert.ToByte(' ');
 
             uint working32;
 
@@ -118,8 +118,8 @@ namespace SGRAdminReaderLIB
             // Builds a frame like the reader's "20" frames; only the 8 data characters are
             // returned.
             asciiResult[0] = System.Convert.ToByte(ASC_STX);
-            asciiResult[1] = System.Convert.ToByte(System.Convert.ToChar('2'));
-            asciiResult[2] = System.Convert.ToByte(System.Convert.ToChar('0'));
+            asciiResult[1] = System.Convert.ToByte('2');
+            asciiResult[2] = System.Convert.ToByte('0');
 
             short i;
 
@@ -146,7 +146,7 @@ namespace SGRAdminReaderLIB
 
             // A checksum equal to STX is avoided by setting the low bit of digit 5 and redoing its
             // checksum.
-            if (checksum == 2)
+            if (checksum == ASC_STX)
             {
                 ProcessData(ref checksum, result);
                 asciiResult[5] = (byte)ProcessData(ref checksum, (uint)(result | 1));

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
-using SGRAdminReaderLIB;
-using WebAdminReader;
 
 namespace WebAdminReader
 {

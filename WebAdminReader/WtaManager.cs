@@ -2,7 +2,6 @@ using SGRAdminReaderLIB;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection.Emit;
 using System.Threading;
 using System.Timers;
 using System.Windows.Forms;
@@ -273,10 +272,10 @@ namespace WebAdminReader
                 ISGRKeyFormat keyFormat = GetKeyFormatByID(cardFormatID);
                 if (null != keyFormat)
                 {
-                    WtaCardFormat ctwaCardFormat = new WtaCardFormat(keyFormat);
-                    if (ctwaCardFormat != null)
+                    WtaCardFormat cardFormat = new WtaCardFormat(keyFormat);
+                    if (cardFormat != null)
                     {
-                        cardFormatName = ctwaCardFormat.CardFormatName;
+                        cardFormatName = cardFormat.CardFormatName;
                     }
                 }
             }
