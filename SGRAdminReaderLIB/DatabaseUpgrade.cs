@@ -35,8 +35,7 @@ namespace SGRAdminReaderLIB
             {
                 // Older files lacked the static format ID, so it is recovered from the other
                 // fields.
-                eStaticKeyFormatID staticKeyFormatID = StaticKeyFormats.Identify(format);
-                format.StaticKeyFormatID = staticKeyFormatID;
+                format.StaticKeyFormatID = StaticKeyFormats.Identify(format);
             }
 
             keyFormatDB.m_FormatsVersion = 2;

@@ -72,8 +72,7 @@ namespace SGRAdminReaderLIB
         public override string ToString()
         {
             // Always returns the same text, whatever the format holds.
-            string strOut = "-- unset --";
-            return strOut;
+            return "-- unset --";
         }
 
         /// <summary>

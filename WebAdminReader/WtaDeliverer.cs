@@ -82,7 +82,7 @@ namespace WebAdminReader
 
         private void SendKeyStrokes(string strKeycode, string matchingWindowName, ISGRKeyFormat keyFormat)
         {
-            if (!WtaSettings.Settings.InhibitKeycodePrefixing && matchingWindowName.Contains("<<<"))
+            if (!WtaSettings.Settings.InhibitKeycodePrefixing && matchingWindowName.Contains(WtaSettings.WEB_WINDOW_NAME_PORTION))
             {
                 int keyFormatID = (keyFormat == null ? 0 : (int)keyFormat.StaticKeyFormatID);   // 0 is the default format ID. Looks odd, but it means no conversion...
                 strKeycode = string.Format("{0}{1}{2}{3}{4}", '\x81', keyFormatID, '\x82', strKeycode, '\x83');
